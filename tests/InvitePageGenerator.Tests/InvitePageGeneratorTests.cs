@@ -73,6 +73,7 @@ namespace InvitePageGenerator.Tests
             Assert.Contains("<meta property=\"al:ios:app_store_id\" content=\"123456789\" />", page);
             Assert.Contains("<meta property=\"al:android:url\" content=\"mygame://invite\" />", page);
             Assert.Contains("<meta property=\"al:ios:url\" content=\"mygame://invite\" />", page);
+            Assert.Contains("<meta name=\"apple-itunes-app\" content=\"app-id=123456789, app-argument=mygame://invite\">", page);
             Assert.Contains("<a href=mygame://invite><font size=\"5\">Tap here to play if you have My Game</font></a>", page);
         }
 
@@ -85,7 +86,7 @@ namespace InvitePageGenerator.Tests
             Assert.Contains("<meta property=\"al:android:app_name\" content=\"My Game\" />", page);
             Assert.DoesNotContain("al:android:url", page);
             Assert.DoesNotContain("al:ios:url", page);
-            Assert.Contains("itunes-app\" content=\"app-id=123456789, app-argument=\">", page);
+            Assert.Contains("<meta name=\"apple-itunes-app\" content=\"app-id=123456789, app-argument=\">", page);
             Assert.Contains("Get My Game from:", page);
         }
 

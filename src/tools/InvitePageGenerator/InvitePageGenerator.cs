@@ -89,11 +89,11 @@ namespace InvitePageGenerator
                 {
                     result += "<meta property=\"al:android:url\" content=\"" + PageConfig.DeepLinkUrl + "\" />\n"
                     + "<meta property=\"al:ios:url\" content=\"" + PageConfig.DeepLinkUrl + "\" />\n"
-                    + "<meta name=\"apple -itunes-app\" content=\"app-id=" + PageConfig.IOSAppStoreId +  ", app-argument=" + PageConfig.DeepLinkUrl + "\">\n";
+                    + "<meta name=\"apple-itunes-app\" content=\"app-id=" + PageConfig.IOSAppStoreId +  ", app-argument=" + PageConfig.DeepLinkUrl + "\">\n";
                 }
                 else
                 {
-                    result += "<meta name=\"apple -itunes-app\" content=\"app-id=" + PageConfig.IOSAppStoreId +  ", app-argument=\">\n";
+                    result += "<meta name=\"apple-itunes-app\" content=\"app-id=" + PageConfig.IOSAppStoreId +  ", app-argument=\">\n";
                 }
             }
 
